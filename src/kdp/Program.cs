@@ -47,7 +47,7 @@ namespace kdp
 			while (sr.Peek() >= 0){
 				pattern = "{{JPN";
 				line = sr.ReadLine();
-				Match m = System.Text.RegularExpressions.Regex.Match(line, pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+				Match m = Regex.Match(line, pattern, RegexOptions.IgnoreCase);
 				if (m.Success){
 					line = unirgx.Replace(line, "");
 					pattern = "{{ENG";
@@ -55,7 +55,7 @@ namespace kdp
 					if (sr.Peek() < 0){ return; }
 					line2 = sr.ReadLine();
 					uniline = line2;
-					m = System.Text.RegularExpressions.Regex.Match(line2, pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+					m = Regex.Match(line2, pattern, RegexOptions.IgnoreCase);
 					if (m.Success){
 						line2 = unirgx.Replace(line2, "");
 						byte[] line_b = encUTF8.GetBytes(line);
