@@ -123,18 +123,18 @@ namespace kdp
 			try{
 				/* First go through the subdirectories */
 				//First get the directories in the current directory
-				string[] file_entries = Directory.GetDirectories(startingDir);
+				string[] dir_entries = Directory.GetDirectories(startingDir);
 				//Go through each directory, obtain total and changed numbers
-				foreach(string fileName in file_entries){
-					getCount(fileName, ref changes, ref total, ref totalFiles);					
+				foreach(string dirName in dir_entries){
+					getCount(dirName, ref changes, ref total, ref totalFiles);					
 				}
 
 				/* Now go through the current directory */
-				string[] file_entries2 = Directory.GetFiles(startingDir, "*.text.utf8");
-				foreach (string fileName in file_entries2){
+				string[] file_entries = Directory.GetFiles(startingDir, "*.text.utf8");
+				foreach (string fileName in file_entries){
 					countLines(fileName, ref changes, ref total);	
 				}
-				totalFiles += file_entries2.Length;
+				totalFiles += file_entries.Length;
 
 				// Add on final data for percentages and stuff
 				double percent = Convert.ToDouble(changes)/Convert.ToDouble(total)*100;
